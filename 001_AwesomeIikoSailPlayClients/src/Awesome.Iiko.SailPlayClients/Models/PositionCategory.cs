@@ -1,0 +1,11 @@
+using Awesome.Iiko.SailPlayClients.Base;
+
+namespace Awesome.Iiko.SailPlayClients.Models
+{
+    public class PositionCategory: BaseSailPlayModel
+    {
+        [Newtonsoft.Json.JsonProperty("sku")]
+        public string Sku { get; set; }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace SailPlayPlugin.App.Models
+{
+    public class MarketingAction {
+        public string Description { get; set; }
+    }
+}
