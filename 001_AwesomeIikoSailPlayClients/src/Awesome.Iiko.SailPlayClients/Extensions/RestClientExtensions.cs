@@ -125,7 +125,7 @@ internal static class RestClientExtensions
 
 		var policy = Policy
 			.HandleResult<RestResponse<T>>(item => item.StatusCode == 0)
-			.OrResult<RestResponse<T>>(item => item.ErrorException != null)
+			.OrResult(item => item.ErrorException != null)
 			.WaitAndRetry(retryCount, item => TimeSpan.FromSeconds(sleepSeconds),
 				(restResponse, timeSpan, retryNumber, context) =>
 					logger.Information(

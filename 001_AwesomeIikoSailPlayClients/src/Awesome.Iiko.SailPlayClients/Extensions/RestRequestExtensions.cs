@@ -74,6 +74,6 @@ public static class RestRequestExtensions
 		if (request == null)
 			throw new ArgumentNullException(nameof(request));
 
-		return value != Gender.NotSet ? request.AddParameter(name, ((int) value).ToString()) : request;
+		return value != Gender.None ? request.AddParameter(name, ((int) value).ToString()) : request;
 	}
 }

@@ -1,4 +1,3 @@
-using Awesome.Iiko.SailPlayClients.API.Blocks;
 using Awesome.Iiko.SailPlayClients.Base;
 using Awesome.Iiko.SailPlayClients.Models;
 using System.Collections.ObjectModel;
