@@ -144,7 +144,7 @@ internal static class RestClientExtensions
 	{
 		if (client == null) throw new ArgumentNullException(nameof(client));
 
-		var cacheId = string.Format("{0}-{1}", request.Resource, request.Parameters?.Sum(item => item.Value.GetHashCode()));
+		var cacheId = string.Format("{0}-{1}", request.Resource, string.Join("&", request.Parameters.Select(item => $"{item.Name}={item.Value}")));
 		var cachedResult = appCache.Get<RestResponse<T>>(cacheId);
 
 		if (cachedResult?.IsSuccessful == true)

@@ -44,6 +44,11 @@ namespace Awesome.Iiko.SailPlayClients.Params
         /// Данные транзакции
         /// </summary>
         [EnumMember(Value = "attrs")]
-        Attrs
+        Attrs,
+        /// <summary>
+        /// Параметр для вывода подробной информации о результатах
+        /// </summary>
+        [EnumMember(Value = "verbose")]
+        Verbose
     }
 }

@@ -223,9 +223,9 @@ namespace SailPlayPlugin.App.Wpf.Models
 				}
 
 				var userResponce = PluginContext.UserClient.GetUserInfo(
-					new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone), 1).Data;
+					new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone), 1).Data;
 
-				var guestRegistrationFlag = userResponce?.Status != ResponceStatus.Success;
+				var guestRegistrationFlag = userResponce?.Status != ResponceStatus.Ok;
 				var cardNumberIsEmpty = string.IsNullOrWhiteSpace(CardNumber);
 
 				if (guestRegistrationFlag && cardNumberIsEmpty)
@@ -233,10 +233,10 @@ namespace SailPlayPlugin.App.Wpf.Models
 					userResponce = PluginContext.UserClient.CreateUser(
 						new ()
 						{
-							{ UserIdParam.Phone, _phone }
+							{ UserIdParam.UserPhone, _phone }
 						}).Data;
 
-					if (userResponce?.Status != ResponceStatus.Success)
+					if (userResponce?.Status != ResponceStatus.Ok)
 					{
 						_operationService.AddErrorMessage("Не удалось создать аккаунт для гостя");
 						return;
@@ -248,11 +248,11 @@ namespace SailPlayPlugin.App.Wpf.Models
 					userResponce = PluginContext.UserClient.CreateUser(
 						new ()
 						{
-							{ UserIdParam.Phone, _phone },
-							{ UserIdParam.QrCode, _cardNumber }
+							{ UserIdParam.UserPhone, _phone },
+							{ UserIdParam.OriginUserId, _cardNumber }
 						}).Data;
 					
-					if (userResponce.Status == ResponceStatus.Success)
+					if (userResponce.Status == ResponceStatus.Ok)
 					{
 						_operationService.AddNotificationMessage("Гость успешно зарегистрирован");
 					}
@@ -267,19 +267,19 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var numberCardResponce = PluginContext.UserClient.CreateUser(
 						new ()
 						{
-							{ UserIdParam.QrCode, _cardNumber } 
+							{ UserIdParam.OriginUserId, _cardNumber } 
 						}).Data;
 					
-					if (numberCardResponce is null || numberCardResponce.Status != ResponceStatus.Success)
+					if (numberCardResponce is null || numberCardResponce.Status != ResponceStatus.Ok)
 					{
 						_operationService.AddErrorMessage("Аккаунт не был создан, номер карты уже занят");
 						return;
 					}
 					userResponce = PluginContext.UserClient.MergeUsers(
-						new KeyValuePair<FromUserParam, object>(FromUserParam.QrCode, _cardNumber),
-						new KeyValuePair<ToUserParam, object>(ToUserParam.Phone, _phone)).Data;
+						new KeyValuePair<FromUserParam, object>(FromUserParam.FromOid, _cardNumber),
+						new KeyValuePair<ToUserParam, object>(ToUserParam.ToPhone, _phone)).Data;
 					
-					if (userResponce?.Status != ResponceStatus.Success)
+					if (userResponce?.Status != ResponceStatus.Ok)
 					{
 						_operationService.AddErrorMessage("Не удалось зарегистрировать новую карту гостя");
 						return;
@@ -298,8 +298,8 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var order = _operationService.GetOrderById(_orderId.Value);
 					
 					userResponce = PluginContext.UserClient.GetUserInfo(
-						new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone), 1).Data;
-					if (userResponce?.Status != ResponceStatus.Success)
+						new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone), 1).Data;
+					if (userResponce?.Status != ResponceStatus.Ok)
 					{
 						_operationService.AddErrorMessage("Не удалось зарегистрировать новую карту гостя");
 						return;
@@ -337,7 +337,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			{
 				var smsCode = PluginContext.SenderClient.SendSmsCode(_phone);
 
-				if (smsCode.Data is { Status: ResponceStatus.Success })
+				if (smsCode.Data is { Status: ResponceStatus.Ok })
 				{
 					_operationService.AddNotificationMessage("Смс код отправлен");
 					_sendedSmsCode = smsCode.Data.SmsCode;

@@ -223,9 +223,9 @@ namespace SailPlayPlugin.App.Wpf.Models
 				}
 
 				var userResponce = PluginContext.UserClient.GetUserInfo(
-					new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone), 1).Data;
+					new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone), 1).Data;
 
-				if (userResponce?.Status != ResponceStatus.Success)
+				if (userResponce?.Status != ResponceStatus.Ok)
 				{
 					_operationService.AddErrorMessage($"Не найден аккаунт для номера {_phone}. Необходимо зарегистрировать гостя.");
 					return;
@@ -234,20 +234,20 @@ namespace SailPlayPlugin.App.Wpf.Models
 				var numberCardResponce = PluginContext.UserClient.CreateUser(
 					new()
 					{
-						{ UserIdParam.QrCode, _cardNumber }
+						{ UserIdParam.OriginUserId, _cardNumber }
 					}).Data;
 				
-				if (numberCardResponce is null || numberCardResponce.Status != ResponceStatus.Success)
+				if (numberCardResponce is null || numberCardResponce.Status != ResponceStatus.Ok)
 				{
 					_operationService.AddErrorMessage($"Номер карты {_cardNumber} уже занят.");
 					return;
 				}
 
 				var mergeUsers = PluginContext.UserClient.MergeUsers(
-					new KeyValuePair<FromUserParam, object>(FromUserParam.QrCode, _cardNumber),
-					new KeyValuePair<ToUserParam, object>(ToUserParam.Phone, _phone)).Data;
+					new KeyValuePair<FromUserParam, object>(FromUserParam.FromOid, _cardNumber),
+					new KeyValuePair<ToUserParam, object>(ToUserParam.ToPhone, _phone)).Data;
 				
-				if (mergeUsers?.Status != ResponceStatus.Success)
+				if (mergeUsers?.Status != ResponceStatus.Ok)
 				{
 					_operationService.AddErrorMessage("Не удалось зарегистрировать новую карту гостя");
 					return;
@@ -262,8 +262,8 @@ namespace SailPlayPlugin.App.Wpf.Models
 					var order = _operationService.GetOrderById(_orderId.Value);
 					
 					userResponce = PluginContext.UserClient.GetUserInfo(
-						new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone), 1).Data;
-					if (userResponce?.Status != ResponceStatus.Success)
+						new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone), 1).Data;
+					if (userResponce?.Status != ResponceStatus.Ok)
 					{
 						_operationService.AddErrorMessage("Не удалось получить информацию о госте");
 						return;
@@ -314,7 +314,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 			{
 				var smsCode = PluginContext.SenderClient.SendSmsCode(_phone).Data;
 
-				if (smsCode is { Status: ResponceStatus.Success })
+				if (smsCode is { Status: ResponceStatus.Ok })
 				{
 					_operationService.AddNotificationMessage("Смс код отправлен");
 					_sendedSmsCode = smsCode.SmsCode;

@@ -130,9 +130,9 @@ namespace SailPlayPlugin.App.Wpf.ViewModels
         public RelayCommand OrdersHistorySelectCommand =>
             new RelayCommand(_ => Model?.OrdersHistorySelect(), _ => OrdersHistoryVisibility != Visibility.Visible);
         public RelayCommand UpPointsHistoryIndexViewCommand =>
-            new RelayCommand(_ => Model?.DownOrdersHistoryIndexView());
+            new RelayCommand(_ => Model?.UpPointsHistoryIndexView());
         public RelayCommand DownPointsHistoryIndexViewCommand =>
-            new RelayCommand(_ => Model?.DownOrdersHistoryIndexView());
+            new RelayCommand(_ => Model?.DownPointsHistoryIndexView());
         public RelayCommand PointsHistorySelectCommand =>
             new RelayCommand(_ => Model?.PointsHistorySelect(), _ => PointsHistoryVisibility != Visibility.Visible);
         public RelayCommand PrivilegeSelectCommand =>

@@ -13,6 +13,7 @@ namespace SailPlayPlugin.App.Extensions
     using Newtonsoft.Json;
     using SailPlayPlugin.App.Helpers;
     using SailPlayPlugin.App.Models;
+    using PluginContext = global::SailPlayPlugin.PluginContext;
 
     using global::Serilog;
     using System;
@@ -152,26 +153,26 @@ namespace SailPlayPlugin.App.Extensions
                     PluginContext.PurchaseClient.CreatePurchase(
                         new Dictionary<CreatePurchaseParam, object>
                         {
-                            [CreatePurchaseParam.Num] = order.GetSailPlayOrderNum(),
-                            [CreatePurchaseParam.Coupons] = new[] { order.GetPromocodeData() },
-                            [CreatePurchaseParam.PointsCount] = order.GetSailPlayPointsCount(),
+                            [CreatePurchaseParam.OrderNum] = order.GetSailPlayOrderNum(),
+                            [CreatePurchaseParam.Promocodes] = new[] { order.GetPromocodeData() },
+                            [CreatePurchaseParam.DiscountPointsWriteoff] = order.GetSailPlayPointsCount(),
                             [CreatePurchaseParam.Cart] = order.Items.GetCart(),
                             [CreatePurchaseParam.Verbose] = VerboseDefaultValue,
-                            [CreatePurchaseParam.PurchaseAttributes] = purchaseAttributes
+                            [CreatePurchaseParam.Attrs] = purchaseAttributes
                         },
-                        new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, checkinData.UserPhone));
+                        new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, checkinData.UserPhone));
                 }
                 else
                 {
                     PluginContext.PurchaseClient.CreatePurchase(
                         new Dictionary<CreatePurchaseParam, object>
                         {
-                            [CreatePurchaseParam.Num] = order.GetSailPlayOrderNum(),
-                            [CreatePurchaseParam.Coupons] = new[] { order.GetPromocodeData() },
-                            [CreatePurchaseParam.PointsCount] = 0,
+                            [CreatePurchaseParam.OrderNum] = order.GetSailPlayOrderNum(),
+                            [CreatePurchaseParam.Promocodes] = new[] { order.GetPromocodeData() },
+                            [CreatePurchaseParam.DiscountPointsWriteoff] = 0,
                             [CreatePurchaseParam.Cart] = order.Items.GetCart(),
                             [CreatePurchaseParam.Verbose] = VerboseDefaultValue,
-                            [CreatePurchaseParam.PurchaseAttributes] = purchaseAttributes
+                            [CreatePurchaseParam.Attrs] = purchaseAttributes
                         });
                 }
             }
@@ -602,8 +603,8 @@ namespace SailPlayPlugin.App.Extensions
 
                 var payload = new Dictionary<CalcParam, object>
                 {
-                    [CalcParam.User] = phone,
-                    [CalcParam.Coupons] = coupons.Where(item => !string.IsNullOrWhiteSpace(item)).ToList().ToArray(),
+                    [CalcParam.UserPhone] = phone,
+                    [CalcParam.Promocodes] = coupons.Where(item => !string.IsNullOrWhiteSpace(item)).ToList().ToArray(),
                     [CalcParam.Cart] = order.Items.GetCart(),
                     [CalcParam.Verbose] = VerboseDefaultValue,
                 };

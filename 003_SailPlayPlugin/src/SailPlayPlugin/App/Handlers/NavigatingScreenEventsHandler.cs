@@ -81,22 +81,21 @@ namespace SailPlayPlugin.App.Handlers
             }
             finally
             {
-                PluginContext.ViewSession.ShowView(() =>
-                {
-                    return Wpf.Views.ActionSelectorView.Generator(
-                    order.Id,
-                    viewManager,
-                    operationService,
-                    ex_ =>
+                ShowActionSelector(order, operationService, viewManager, ex_ =>
                     {
                         exception = ex_;
                     });
-                });
             }
             if (exception != null)
             {
                 throw exception;
             }
+        }
+
+        // Kept apart: under Mono (no PresentationFramework) only this method fails to compile, and the failure is logged.
+        private static void ShowActionSelector(IOrder order, IOperationService operationService, IViewManager viewManager, Action<Exception> onError)
+        {
+            PluginContext.ViewSession.ShowView(() => Wpf.Views.ActionSelectorView.Generator(order.Id, viewManager, operationService, onError));
         }
 
         public void Dispose()

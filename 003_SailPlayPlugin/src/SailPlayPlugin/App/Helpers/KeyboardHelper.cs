@@ -6,7 +6,7 @@ namespace SailPlayPlugin.App.Helpers
 {
     internal static class KeyboardHelper
     {
-        public static string ShowKeyboard(Resto.Front.Api.UI.IViewManager viewManager, Window window, string title, string initialText, int maxLength = 1000)
+        public static string ShowKeyboard(this Resto.Front.Api.UI.IViewManager viewManager, Window window, string title, string initialText, int maxLength = 1000)
         {
             try
             {

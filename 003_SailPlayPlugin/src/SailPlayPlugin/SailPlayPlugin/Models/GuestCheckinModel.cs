@@ -238,11 +238,11 @@ namespace SailPlayPlugin.App.Wpf.Models
             {
                 var result = PluginContext.UserClient.GetUserInfo(
                     new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone,
+                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
                         Phone),
                     1);
 
-                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseStatus.Success)
+                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
                 {
                     _operationService.AddErrorMessage(
                         string.Format(
@@ -267,11 +267,11 @@ namespace SailPlayPlugin.App.Wpf.Models
             {
                 var result = PluginContext.UserClient.GetUserInfo(
                     new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.CardNumber,
+                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.OriginUserId,
                         CardNumber),
                     1);
 
-                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseStatus.Success)
+                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
                 {
                     _operationService.AddErrorMessage(
                         string.Format(

@@ -270,7 +270,7 @@ namespace SailPlayPlugin.App.Wpf.Models
         public void Save()
         {
             var result = PluginContext.UserClient.UpdateUser(
-                new KeyValuePair<UserIdParam, object>(UserIdParam.Phone, _phone),
+                new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone),
                 new System.Collections.Generic.Dictionary<UpdateUserParam, object>
                 {
                     { UpdateUserParam.BirthDate, CorrectBirthDate },
@@ -280,7 +280,7 @@ namespace SailPlayPlugin.App.Wpf.Models
                     { UpdateUserParam.Sex, Gender },
                 });
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseStatus.Success)
+            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage("Не удалось сохранить данные пользователя. Вы можете пропустить этот этап");
                 return;
@@ -296,11 +296,11 @@ namespace SailPlayPlugin.App.Wpf.Models
 
             result = PluginContext.UserClient.GetUserInfo(
                 new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone,
+                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
                     _phone),
                 1);
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseStatus.Success)
+            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage("Не удалось сохранить данные пользователя. Вы можете пропустить этот этап");
                 return;
@@ -330,11 +330,11 @@ namespace SailPlayPlugin.App.Wpf.Models
         {
             var result = PluginContext.UserClient.GetUserInfo(
                 new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.Phone,
+                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
                     _phone),
                 1);
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponseStatus.Success)
+            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage(
                     "Не удалось получить информацию о пользователе с номером "

@@ -1,0 +1,8 @@
+namespace SailPlayPlugin.App.Models
+{
+    public enum PaymentType
+    {
+        None,
+        Combined
+    }
+}
