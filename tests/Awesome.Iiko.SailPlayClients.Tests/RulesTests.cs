@@ -35,11 +35,14 @@ namespace Awesome.Iiko.SailPlayClients.Tests
         }
 
         [Fact]
-        public void IdenticalGetWithin30SecondsComesFromCache()
+        public void IdenticalGetWithin30SecondsComesFromCacheUnlessSailPlayAnsweredAnError()
         {
             var users = new UserClient(SailPlay.Config());
-            var phone = SailPlay.CreateUser(users, "Before");
-            Assert.Equal("Before", users.GetUserInfo(SailPlay.Phone(phone)).Data.FirstName);
+            var phone = SailPlay.NewPhone();
+            Assert.Equal(ResponceStatus.Error, users.GetUserInfo(SailPlay.Phone(phone)).Data.Status);
+            users.CreateUser(new Dictionary<UserIdParam, object> { [UserIdParam.UserPhone] = phone },
+                new Dictionary<CreateUserParam, object> { [CreateUserParam.FirstName] = "Before" });
+            Assert.Equal("Before", users.GetUserInfo(SailPlay.Phone(phone)).Data.FirstName); // "User not found" is asked again
 
             users.UpdateUser(SailPlay.Phone(phone), new Dictionary<UpdateUserParam, object> { [UpdateUserParam.FirstName] = "After" });
 

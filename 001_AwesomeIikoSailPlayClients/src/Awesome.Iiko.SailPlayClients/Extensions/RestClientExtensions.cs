@@ -1,4 +1,5 @@
 using Awesome.Iiko.SailPlayClients.Base;
+using Awesome.Iiko.SailPlayClients.Enums;
 using LazyCache;
 using Newtonsoft.Json;
 using Polly;
@@ -147,7 +148,7 @@ internal static class RestClientExtensions
 		var cacheId = string.Format("{0}-{1}", request.Resource, string.Join("&", request.Parameters.Select(item => $"{item.Name}={item.Value}")));
 		var cachedResult = appCache.Get<RestResponse<T>>(cacheId);
 
-		if (cachedResult?.IsSuccessful == true)
+		if (cachedResult?.IsSuccessful == true && cachedResult.Data?.Status == ResponceStatus.Ok)
 			return cachedResult;
 
 		if (cachedResult != null)

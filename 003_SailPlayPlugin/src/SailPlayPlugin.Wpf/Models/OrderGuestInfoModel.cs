@@ -270,9 +270,10 @@ namespace SailPlayPlugin.App.Wpf.Models
                 {
                     order = order.ClearPromocodeData(OperationService);
                 }
-                _viewManager.ShowRetryCalcIfError(OperationService, order, ViewModel.Window)
-                    .ProcessingAddingGiftsToOrder(OperationService)
-                    .AddSailPlayDiscount(IsPointsActivated ? Points : decimal.Zero, OperationService);
+                order = _viewManager.ShowRetryCalcIfError(OperationService, order, ViewModel.Window)
+                    .ProcessingAddingGiftsToOrder(OperationService);
+                var maxPoints = order.GetMarketingActionCalcData()?.Cart?.TotalDiscountPointsMaxForUser ?? 0;
+                order.AddSailPlayDiscount(IsPointsActivated ? Math.Min(Points, maxPoints) : decimal.Zero, OperationService);
             }
             catch (Exception ex)
             {

@@ -20,7 +20,7 @@ namespace SailPlayPlugin.App.Extensions
                 string error;
                 try
                 {
-                    order = order.MarketingActionCalc(operationService);
+                    order = order.SetMarketingActionCalcData(null, operationService).MarketingActionCalc(operationService);
                     if (order.GetMarketingActionCalcData()?.Status == ResponceStatus.Ok)
                     {
                         return order;

@@ -345,9 +345,9 @@ namespace SailPlayPlugin.App.Wpf.Models
             Gender = result.Data.Sex == Awesome.Iiko.SailPlayClients.Enums.Gender.None
                 ? Awesome.Iiko.SailPlayClients.Enums.Gender.Female
                 : result.Data.Sex;
-            FirstName = result.Data.FirstName;
-            LastName = result.Data.LastName;
-            MiddleName = result.Data.MiddleName;
+            FirstName = result.Data.FirstName ?? string.Empty;
+            LastName = result.Data.LastName ?? string.Empty;
+            MiddleName = result.Data.MiddleName ?? string.Empty;
             BirthDate = result.Data.BirthDate?.ToString("ddMMyyyy") ?? string.Empty;
         }
     }
