@@ -3,6 +3,7 @@ using Awesome.Iiko.SailPlayClients.Enums;
 using Awesome.Iiko.SailPlayClients.Extensions;
 using Awesome.Iiko.SailPlayClients.Models;
 using Awesome.Iiko.SailPlayClients.Params;
+using Newtonsoft.Json;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -32,6 +33,7 @@ namespace Awesome.Iiko.SailPlayClients.Tests
             Assert.Equal(
                 new[] { "date=2020-01-02", "sex=2", "codes=[\"A1\"]", "origin_user_id=5" },
                 request.Parameters.Select(item => $"{item.Name}={item.Value}"));
+            Assert.Equal("\"cart\"", JsonConvert.SerializeObject(CalcParam.Cart));
         }
 
         [Fact]

@@ -59,6 +59,7 @@ namespace SailPlayPlugin.Tests
                 // COFFEE10 takes 10% off the coffee: 270 + 120, less the 20 points written off.
                 var purchase = Front.Users.GetUserInfo(Front.Phone(Front.Guest)).Data.History.Single(row => row.OrderNum == $"{order.Number} / {order.Id}");
                 Assert.Equal((370m, 20), (purchase.Price, purchase.DebitedPointsDelta));
+                Assert.Contains(t.Log.Lines, line => line.Contains("purchases/new") && line.Contains("close_date_time"));
                 Assert.Equal(ResponceStatus.Error, Front.Purchases.DeletePurchase($"{delivery.Number} / {delivery.Id}").Data.Status);
             }
         }

@@ -5,11 +5,13 @@ using Plugin.Extensions;
 using Resto.Front.Api.Host;
 using SailPlayPlugin.App.Extensions;
 using SailPlayPlugin.App.Models;
+using SailPlayPlugin.App.Wpf.Models;
 using Serilog;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace SailPlayPlugin.Tests
@@ -143,6 +145,33 @@ namespace SailPlayPlugin.Tests
                 Environment.CurrentDirectory = current;
                 empty.Delete();
             }
+        }
+
+        [Fact]
+        public void SmsCountdownEndsAtAResetAndANewerSmsCountsDownAlone()
+        {
+            var t = Front.Context();
+            var registration = new GuestRegistrationModel(null, null, t.Operations, null);
+            CountsDownAlone(phone => registration.Phone = phone, registration.SendSmsCode, () => (registration.NumberSecondsBeforeSending, registration.CanSendSms));
+            var newCard = new NewCardModel(null, null, t.Operations, null);
+            CountsDownAlone(phone => newCard.Phone = phone, newCard.SendSmsCode, () => (newCard.NumberSecondsBeforeSending, newCard.CanSendSms));
+        }
+
+        private static void CountsDownAlone(Action<string> setPhone, Action sendSmsCode, Func<(int Seconds, bool CanSendSms)> countdown)
+        {
+            setPhone(Front.Guest);
+            sendSmsCode();
+            Thread.Sleep(1500);
+
+            // A new phone resets the countdown, and the SMS is sent again while the first countdown sleeps.
+            setPhone(Front.Guest);
+            sendSmsCode();
+            Thread.Sleep(1500);
+            Assert.Equal(29, countdown().Seconds);
+
+            setPhone(Front.Guest);
+            Thread.Sleep(1000);
+            Assert.Equal((0, true), countdown());
         }
 
         [Fact]

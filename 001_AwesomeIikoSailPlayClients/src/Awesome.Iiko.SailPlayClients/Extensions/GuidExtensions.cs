@@ -6,7 +6,8 @@ namespace Awesome.Iiko.SailPlayClients.Extensions
     {
         public static int ToInt32(this Guid value)
         {
-            return Math.Abs(value.GetHashCode());
+            int hashCode = value.GetHashCode();
+            return hashCode == int.MinValue ? int.MaxValue : Math.Abs(hashCode);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Awesome.Iiko.SailPlayClients.Models
         [Newtonsoft.Json.JsonProperty("open_date_time")]
         public DateTime OpenDateTime { get; set; }
 
-        [Newtonsoft.Json.JsonProperty("close_sate_time")]
+        [Newtonsoft.Json.JsonProperty("close_date_time")]
         public DateTime? CloseDateTime { get; set; }
 
         [Newtonsoft.Json.JsonProperty("cashier_id")]

@@ -48,12 +48,15 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _numberSecondsBeforeSending;
 			set
 			{
-				_numberSecondsBeforeSending = value;
-				ResendButtonText = _numberSecondsBeforeSending > 0
-					? $"{_numberSecondsBeforeSending} сек."
-					: SendSmsButtonDefaultText;
-				OnPropertyChanged(nameof(NumberSecondsBeforeSending));
-				OnPropertyChanged(nameof(CanSendSms));
+				lock (_countdownLock)
+				{
+					_numberSecondsBeforeSending = value;
+					ResendButtonText = _numberSecondsBeforeSending > 0
+						? $"{_numberSecondsBeforeSending} сек."
+						: SendSmsButtonDefaultText;
+					OnPropertyChanged(nameof(NumberSecondsBeforeSending));
+					OnPropertyChanged(nameof(CanSendSms));
+				}
 			}
 		}
 		
@@ -125,6 +128,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 
 		private string _sendedSmsCode;
 		private BackgroundWorker _sendCodeBackgroundWorker;
+		private readonly object _countdownLock = new object();
 
 		public GuestRegistrationModel() { }
 
@@ -252,7 +256,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 							{ UserIdParam.OriginUserId, _cardNumber }
 						}).Data;
 					
-					if (userResponce.Status == ResponceStatus.Ok)
+					if (userResponce?.Status == ResponceStatus.Ok)
 					{
 						_operationService.AddNotificationMessage("Гость успешно зарегистрирован");
 					}
@@ -364,7 +368,15 @@ namespace SailPlayPlugin.App.Wpf.Models
 				while (NumberSecondsBeforeSending > 0 || e.Cancel)
 				{
 					Thread.Sleep(TimeSpan.FromSeconds(1));
-					NumberSecondsBeforeSending--;
+					lock (_countdownLock)
+					{
+						// A reset (new phone, confirmed code) or a newer SMS's worker ends this countdown.
+						if (sender != _sendCodeBackgroundWorker || NumberSecondsBeforeSending == 0)
+						{
+							return;
+						}
+						NumberSecondsBeforeSending--;
+					}
 				}
 			}
 			catch (Exception exception)

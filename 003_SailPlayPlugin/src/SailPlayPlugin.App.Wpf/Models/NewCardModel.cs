@@ -48,12 +48,15 @@ namespace SailPlayPlugin.App.Wpf.Models
 			get => _numberSecondsBeforeSending;
 			set
 			{
-				_numberSecondsBeforeSending = value;
-				ResendButtonText = _numberSecondsBeforeSending > 0
-					? $"{_numberSecondsBeforeSending} сек."
-					: SendSmsButtonDefaultText;
-				OnPropertyChanged(nameof(NumberSecondsBeforeSending));
-				OnPropertyChanged(nameof(CanSendSms));
+				lock (_countdownLock)
+				{
+					_numberSecondsBeforeSending = value;
+					ResendButtonText = _numberSecondsBeforeSending > 0
+						? $"{_numberSecondsBeforeSending} сек."
+						: SendSmsButtonDefaultText;
+					OnPropertyChanged(nameof(NumberSecondsBeforeSending));
+					OnPropertyChanged(nameof(CanSendSms));
+				}
 			}
 		}
 		
@@ -125,6 +128,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 
 		private string _sendedSmsCode;
 		private BackgroundWorker _sendCodeBackgroundWorker;
+		private readonly object _countdownLock = new object();
 
 		public NewCardModel() { }
 
@@ -281,7 +285,7 @@ namespace SailPlayPlugin.App.Wpf.Models
 						}, _operationService);
 				}
 
-				if (!string.IsNullOrWhiteSpace(userResponce.FirstName) 
+				if (_orderId != null && !string.IsNullOrWhiteSpace(userResponce.FirstName) 
 				    && !string.IsNullOrWhiteSpace(userResponce.LastName) 
 				    && !string.IsNullOrWhiteSpace(userResponce.MiddleName))
 				{
@@ -341,7 +345,15 @@ namespace SailPlayPlugin.App.Wpf.Models
 				while (NumberSecondsBeforeSending > 0 || e.Cancel)
 				{
 					Thread.Sleep(TimeSpan.FromSeconds(1));
-					NumberSecondsBeforeSending--;
+					lock (_countdownLock)
+					{
+						// A reset (new phone, confirmed code) or a newer SMS's worker ends this countdown.
+						if (sender != _sendCodeBackgroundWorker || NumberSecondsBeforeSending == 0)
+						{
+							return;
+						}
+						NumberSecondsBeforeSending--;
+					}
 				}
 			}
 			catch (Exception exception)

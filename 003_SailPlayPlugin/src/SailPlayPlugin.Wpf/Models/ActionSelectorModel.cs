@@ -109,6 +109,7 @@ namespace SailPlayPlugin.App.Wpf.Models
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
+                _onError?.Invoke(ex);
             }
             finally
             {

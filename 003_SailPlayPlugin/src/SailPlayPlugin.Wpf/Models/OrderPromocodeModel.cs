@@ -84,6 +84,10 @@ namespace SailPlayPlugin.App.Wpf.Models
             try
             {
                 var order = _operationService.GetOrderById(_orderId).SetCheckinData(null, _operationService);
+                if (!IsPromoCodeApplied)
+                {
+                    order = order.ClearPromocodeData(_operationService);
+                }
                 _viewManager.ShowRetryCalcIfError(_operationService, order, ViewModel.Window)
                     .ProcessingAddingGiftsToOrder(_operationService)
                     .AddSailPlayDiscount(decimal.Zero, _operationService);
@@ -91,6 +95,7 @@ namespace SailPlayPlugin.App.Wpf.Models
             catch (Exception ex)
             {
                 Log.Error(ex, ex.Message);
+                _onError?.Invoke(ex);
             }
             finally
             {

@@ -20,6 +20,8 @@ namespace SailPlayPlugin.App.Wpf.Models
         private readonly IOperationService _operationService;
         private readonly Action<bool> _onValueChange;
         private string _sendedSmsCode;
+        private readonly object _countdownLock = new object();
+        private object _countdown;
 
         private int _numberSecondsBeforeSending;
         public int NumberSecondsBeforeSending
@@ -27,8 +29,11 @@ namespace SailPlayPlugin.App.Wpf.Models
             get => _numberSecondsBeforeSending;
             set
             {
-                ResendButtonText = value > 0 ? $"{value} сек." : SendSmsButtonDefaultText;
-                SetProperty(ref _numberSecondsBeforeSending, value);
+                lock (_countdownLock)
+                {
+                    ResendButtonText = value > 0 ? $"{value} сек." : SendSmsButtonDefaultText;
+                    SetProperty(ref _numberSecondsBeforeSending, value);
+                }
             }
         }
 
@@ -96,13 +101,22 @@ namespace SailPlayPlugin.App.Wpf.Models
 
                 _operationService.AddNotificationMessage("Смс код отправлен");
                 _sendedSmsCode = smsCode.SmsCode;
+                var countdown = _countdown = new object();
                 NumberSecondsBeforeSending = 30;
                 Task.Run(() =>
                 {
                     while (NumberSecondsBeforeSending > 0)
                     {
                         Thread.Sleep(TimeSpan.FromSeconds(1));
-                        NumberSecondsBeforeSending = Math.Max(0, NumberSecondsBeforeSending - 1);
+                        lock (_countdownLock)
+                        {
+                            // A confirmed code's reset stays, and a newer SMS's countdown goes on alone.
+                            if (countdown != _countdown)
+                            {
+                                return;
+                            }
+                            NumberSecondsBeforeSending = Math.Max(0, NumberSecondsBeforeSending - 1);
+                        }
                     }
                 });
             }

@@ -18,7 +18,7 @@ namespace Plugin.LogEventSinks
         {
             var message = logEvent.RenderMessage(this._formatProvider);
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 if (logEvent.Exception != null)
                 {

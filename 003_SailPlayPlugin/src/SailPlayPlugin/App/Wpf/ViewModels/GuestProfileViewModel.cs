@@ -90,7 +90,7 @@ namespace SailPlayPlugin.App.Wpf.ViewModels
                 {
                     Model?.MaleSelect();
                 },
-                obj => Gender == Gender.Male);
+                obj => Gender != Gender.Male);
             }
         }
 
@@ -102,7 +102,7 @@ namespace SailPlayPlugin.App.Wpf.ViewModels
                 {
                     Model?.FemaleSelect();
                 },
-                obj => Gender == Gender.Female);
+                obj => Gender != Gender.Female);
             }
         }
 
