@@ -78,7 +78,7 @@ namespace SailPlayPlugin.App.Extensions
             {
                 if (retry)
                 {
-                    PluginContext.Operations.TryEditCurrentOrder(_ => order = SetExternalData(order, key, data, _.Operations, false));
+                    PluginContext.Operations.TryEditCurrentOrder(current => order = SetExternalData(order, key, data, current.Operations, false));
                 }
                 else
                 {
@@ -279,10 +279,7 @@ namespace SailPlayPlugin.App.Extensions
 
                 if (paymentTypesCount == 1)
                 {
-                    var kind = paymentTypes.First();
-                    {
-                        return kind.ToString();
-                    }
+                    return paymentTypes.First().ToString();
                 }
                 else if (paymentTypesCount > 1)
                 {
@@ -316,19 +313,19 @@ namespace SailPlayPlugin.App.Extensions
             }
             catch (EntityAlreadyInUseException)
             {
-                PluginContext.Operations.TryEditCurrentOrder(_ =>
+                PluginContext.Operations.TryEditCurrentOrder(current =>
                 {
                     order = GetCurrentVersion(order);
 
-                    var client = checkinData?.TryGetOrCreateIikoGuestFromThis(_.Operations);
+                    var client = checkinData?.TryGetOrCreateIikoGuestFromThis(current.Operations);
 
                     if (client is null)
                     {
-                        _.Operations.RemoveOrderClient(order);
+                        current.Operations.RemoveOrderClient(order);
                         return;
                     }
 
-                    _.Operations.AddClientToOrder(PluginContext.Credentials, order, client);
+                    current.Operations.AddClientToOrder(PluginContext.Credentials, order, client);
                 });
             }
             catch (Exception ex)
@@ -379,12 +376,12 @@ namespace SailPlayPlugin.App.Extensions
             }
             catch (EntityAlreadyInUseException)
             {
-                PluginContext.Operations.TryEditCurrentOrder(_ =>
+                PluginContext.Operations.TryEditCurrentOrder(current =>
                 {
                     order = GetCurrentVersion(order);
-                    var editSession = _.Operations.CreateEditSession();
+                    var editSession = current.Operations.CreateEditSession();
                     editSession.ChangeOrderIikoCard5Coupon(promocode, order);
-                    editSession.SubmitChanges(_.Operations);
+                    editSession.SubmitChanges(current.Operations);
                 });
             }
             catch (Exception ex)

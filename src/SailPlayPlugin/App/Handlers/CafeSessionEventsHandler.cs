@@ -11,12 +11,11 @@ namespace SailPlayPlugin.App.Handlers
         private readonly CompositeDisposable _disposable;
         public CafeSessionEventsHandler()
         {
-            var disposable = new CompositeDisposable
+            _disposable = new CompositeDisposable
             {
                 PluginContext.Notifications.CafeSessionClosing.Subscribe(OnCafeSessionClosing),
                 PluginContext.Notifications.CafeSessionOpening.Subscribe(OnCafeSessionOpening)
             };
-            _disposable = disposable;
         }
 
         #region CafeSessionOpening
@@ -37,17 +36,15 @@ namespace SailPlayPlugin.App.Handlers
             Log.Information("Cafe Session Opening.");
             try
             {
-                {
-                    var userByPinCode = PluginContext.Credentials;
+                var userByPinCode = PluginContext.Credentials;
 
-                    if (userByPinCode == null)
-                    {
-                        Log.Error("Не удалось получить учетку плагина по пинкоду");
-                    }
-                    else
-                    {
-                        Log.Information("Удалось получить учетку плагина по пинкоду");
-                    }
+                if (userByPinCode == null)
+                {
+                    Log.Error("Не удалось получить учетку плагина по пинкоду");
+                }
+                else
+                {
+                    Log.Information("Удалось получить учетку плагина по пинкоду");
                 }
             }
             catch (Exception ex)

@@ -19,11 +19,10 @@ namespace SailPlayPlugin.App.Handlers
 
         public NavigatingScreenEventsHandler()
         {
-            var disposable = new CompositeDisposable
+            _disposable = new CompositeDisposable
             {
                 PluginContext.Notifications.NavigatingToPaymentScreen.Subscribe(OnNavigatingToPaymentScreen)
             };
-            _disposable = disposable;
         }
 
         private void OnNavigatingToPaymentScreen((IOrder order, Resto.Front.Api.Data.Organization.IPointOfSale pointOfSale, IOperationService operationService, IViewManager viewManager, INavigatingToPaymentScreenOperationContext context) arg)
@@ -48,9 +47,7 @@ namespace SailPlayPlugin.App.Handlers
 
         private void OnNavigatingToPaymentScreen(IOrder order, IOperationService operationService, IViewManager viewManager)
         {
-            var dResultSum = order.ResultSum;
-
-            if (dResultSum <= decimal.Zero)
+            if (order.ResultSum <= decimal.Zero)
             {
                 // если сумма заказа не положительная то не продолжаем выполнение алгоритма
                 return;
@@ -81,9 +78,9 @@ namespace SailPlayPlugin.App.Handlers
             }
             finally
             {
-                ShowActionSelector(order, operationService, viewManager, ex_ =>
+                ShowActionSelector(order, operationService, viewManager, error =>
                     {
-                        exception = ex_;
+                        exception = error;
                     });
             }
             if (exception != null)

@@ -24,7 +24,7 @@ namespace SailPlayPlugin.App.Handlers
 
         private void SetUp()
         {
-            CompositeDisposable disposable = new CompositeDisposable
+            _disposable = new CompositeDisposable
             {
                 PluginContext.Notifications.OrderChanged
                     .Select(e => e.Entity)
@@ -39,7 +39,6 @@ namespace SailPlayPlugin.App.Handlers
                     .Subscribe(SendOrderToSailPlay),
                 PluginContext.Notifications.OrderStorned.Subscribe(DeleteOrderFromSailPlay)
             };
-            _disposable = disposable;
         }
 
         private void SendOrderToSailPlay(EntityChangedEventArgs<IOrder> args)
