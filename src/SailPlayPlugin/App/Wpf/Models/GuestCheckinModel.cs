@@ -1,3 +1,5 @@
+using Awesome.Iiko.SailPlayClients.Enums;
+using Awesome.Iiko.SailPlayClients.Params;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.UI;
@@ -8,6 +10,7 @@ using SailPlayPlugin.App.Wpf.Base;
 using SailPlayPlugin.App.Wpf.Views;
 using Serilog;
 using System;
+using System.Collections.Generic;
 
 namespace SailPlayPlugin.App.Wpf.Models
 {
@@ -237,12 +240,12 @@ namespace SailPlayPlugin.App.Wpf.Models
             if (!string.IsNullOrWhiteSpace(Phone))
             {
                 var result = PluginContext.UserClient.GetUserInfo(
-                    new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
+                    new KeyValuePair<UserIdParam, object>(
+                        UserIdParam.UserPhone,
                         Phone),
                     1);
 
-                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
+                if (result.Data is null || result.Data.Status != ResponceStatus.Ok)
                 {
                     _operationService.AddErrorMessage(
                         string.Format(
@@ -266,12 +269,12 @@ namespace SailPlayPlugin.App.Wpf.Models
             else if (!string.IsNullOrWhiteSpace(CardNumber))
             {
                 var result = PluginContext.UserClient.GetUserInfo(
-                    new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                        Awesome.Iiko.SailPlayClients.Params.UserIdParam.OriginUserId,
+                    new KeyValuePair<UserIdParam, object>(
+                        UserIdParam.OriginUserId,
                         CardNumber),
                     1);
 
-                if (result.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
+                if (result.Data is null || result.Data.Status != ResponceStatus.Ok)
                 {
                     _operationService.AddErrorMessage(
                         string.Format(

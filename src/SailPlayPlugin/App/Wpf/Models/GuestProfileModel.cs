@@ -39,9 +39,9 @@ namespace SailPlayPlugin.App.Wpf.Models
             }
         }
 
-        private Awesome.Iiko.SailPlayClients.Enums.Gender _gender = Awesome.Iiko.SailPlayClients.Enums.Gender.Female;
+        private Gender _gender = Gender.Female;
 
-        public Awesome.Iiko.SailPlayClients.Enums.Gender Gender
+        public Gender Gender
         {
             get => _gender;
 
@@ -247,12 +247,12 @@ namespace SailPlayPlugin.App.Wpf.Models
 
         public void MaleSelect()
         {
-            Gender = Awesome.Iiko.SailPlayClients.Enums.Gender.Male;
+            Gender = Gender.Male;
         }
 
         public void FemaleSelect()
         {
-            Gender = Awesome.Iiko.SailPlayClients.Enums.Gender.Female;
+            Gender = Gender.Female;
         }
 
         public void ClosePopUp()
@@ -271,7 +271,7 @@ namespace SailPlayPlugin.App.Wpf.Models
         {
             var result = PluginContext.UserClient.UpdateUser(
                 new KeyValuePair<UserIdParam, object>(UserIdParam.UserPhone, _phone),
-                new System.Collections.Generic.Dictionary<UpdateUserParam, object>
+                new Dictionary<UpdateUserParam, object>
                 {
                     { UpdateUserParam.BirthDate, CorrectBirthDate },
                     { UpdateUserParam.LastName, LastName },
@@ -280,7 +280,7 @@ namespace SailPlayPlugin.App.Wpf.Models
                     { UpdateUserParam.Sex, Gender },
                 });
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
+            if (result?.Data is null || result.Data.Status != ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage("Не удалось сохранить данные пользователя. Вы можете пропустить этот этап");
                 return;
@@ -295,12 +295,12 @@ namespace SailPlayPlugin.App.Wpf.Models
             IOrder order = _operationService.GetOrderById(_orderId.Value);
 
             result = PluginContext.UserClient.GetUserInfo(
-                new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
+                new KeyValuePair<UserIdParam, object>(
+                    UserIdParam.UserPhone,
                     _phone),
                 1);
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
+            if (result?.Data is null || result.Data.Status != ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage("Не удалось сохранить данные пользователя. Вы можете пропустить этот этап");
                 return;
@@ -329,12 +329,12 @@ namespace SailPlayPlugin.App.Wpf.Models
         private void LoadUserInfo()
         {
             var result = PluginContext.UserClient.GetUserInfo(
-                new System.Collections.Generic.KeyValuePair<Awesome.Iiko.SailPlayClients.Params.UserIdParam, object>(
-                    Awesome.Iiko.SailPlayClients.Params.UserIdParam.UserPhone,
+                new KeyValuePair<UserIdParam, object>(
+                    UserIdParam.UserPhone,
                     _phone),
                 1);
 
-            if (result?.Data is null || result.Data.Status != Awesome.Iiko.SailPlayClients.Enums.ResponceStatus.Ok)
+            if (result?.Data is null || result.Data.Status != ResponceStatus.Ok)
             {
                 _operationService.AddErrorMessage(
                     "Не удалось получить информацию о пользователе с номером "
@@ -342,8 +342,8 @@ namespace SailPlayPlugin.App.Wpf.Models
                 return;
             }
 
-            Gender = result.Data.Sex == Awesome.Iiko.SailPlayClients.Enums.Gender.None
-                ? Awesome.Iiko.SailPlayClients.Enums.Gender.Female
+            Gender = result.Data.Sex == Gender.None
+                ? Gender.Female
                 : result.Data.Sex;
             FirstName = result.Data.FirstName ?? string.Empty;
             LastName = result.Data.LastName ?? string.Empty;

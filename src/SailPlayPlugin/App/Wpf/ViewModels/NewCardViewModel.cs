@@ -13,7 +13,7 @@ namespace SailPlayPlugin.App.Wpf.ViewModels
         public bool IsCorrectSmsCode
         {
             get => Model?.IsCorrectSmsCode ?? false;
-            set => Model. IsCorrectSmsCode = value;
+            set => Model.IsCorrectSmsCode = value;
         }
         /// <summary>
         /// Время в секундах, через которое можно запросить еще один смс код
