@@ -58,7 +58,7 @@ namespace Awesome.Iiko.SailPlayClients.Clients
         /// <summary>
         /// Получение информации о пользователе: https://sailplay.ru/ru/docs/api/v2/users-info/
         /// </summary>
-        public RestResponse<UserData> GetUserInfo( KeyValuePair<UserIdParam, object> userIdParam, int history = 1 )
+        public RestResponse<UserData> GetUserInfo( KeyValuePair<UserIdParam, object> userIdParam, int history = HistoryDefaultValue )
         {
             try
             {
